@@ -101,7 +101,9 @@ public static class Scenes
         var canvas = ui("Canvas_UI", null);
 
         var title = ui("Title", canvas);
-        text("TitleText", title, "タウンスイープ").gameObject.AddComponent<TextLocalizer>().englishText = "Town Sweep";
+        var titleText = text("TitleText", title, "タウンスイープ").gameObject.AddComponent<TextLocalizer>();
+        titleText.englishText = "Town Sweep";
+        titleText.englishFontSize = 60;
         text("ProgressText", title, "");
         text("TutorialStartText", button("TutorialStartButton", title, iGM.OnClick_StartTutorial), "");
         localized("WithoutSatoText", button("WithoutSatoStartButton", title, iGM.OnClick_StartWithoutSato), "佐藤なし", "Without Sato");

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -50,5 +51,36 @@ public static class TestGame
     public static string Screen()
     {
         return Host.Describe(false).Split('\n')[0];
+    }
+}
+
+public static class Steering
+{
+    /// <summary>
+    /// Holds the stick along the line of Satos of a tutorial stage, which turns with the stage.
+    /// </summary>
+    public static string AlongStage(int iStage, float iSeconds)
+    {
+        float angle = ((iStage % 4) * 90f + 45f) * Mathf.Deg2Rad;
+        return Move(Math.Sign(Mathf.Sin(angle)), Math.Sign(Mathf.Cos(angle)), iSeconds);
+    }
+
+    public static string Move(float iX, float iZ, float iSeconds)
+    {
+        return Host.Run(string.Format(CultureInfo.InvariantCulture, "move {0} {1} {2}", Math.Round(iX, 2), Math.Round(iZ, 2), iSeconds));
+    }
+
+    /// <summary>
+    /// Steers toward the target in short holds until it is knocked loose.
+    /// </summary>
+    public static void To(GameObject iTarget)
+    {
+        var player = GameObject.Find("PlayerControlTarget").transform;
+        for (int i = 0; i < 200 && iTarget.GetComponent<Rigidbody>().isKinematic; i++)
+        {
+            Vector3 offset = iTarget.transform.position - player.position;
+            float longest = Math.Max(Math.Abs(offset.x), Math.Abs(offset.z));
+            Move(offset.x / longest, offset.z / longest, 0.1f);
+        }
     }
 }
