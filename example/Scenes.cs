@@ -57,7 +57,12 @@ public static class Scenes
         set(playerComponent, "mRendererGO", renderer);
         set(playerComponent, "mColliderGO", make("Collider", player.transform, typeof(CapsuleCollider)));
         set(playerComponent, "mTriggerGO", trigger);
-        set(playerComponent, "mRadarCanvasGO", ui("RadarCanvas", player.transform).gameObject);
+        var radarCanvas = ui("RadarCanvas", player.transform);
+        for (int i = 0; i < 4; i++)
+        {
+            ui("YamadaArrow" + i, radarCanvas, typeof(Image)).gameObject.tag = "UI_Arrow";
+        }
+        set(playerComponent, "mRadarCanvasGO", radarCanvas.gameObject);
         set(playerComponent, "mPointCanvasGO", ui("PointCanvas", player.transform).gameObject);
         set(playerComponent, "mXPCanvasGO", xpCanvas.gameObject);
         set(playerComponent, "mPointTextPrefab", prefabs.transform.Find("AddPointText").gameObject);
@@ -159,6 +164,7 @@ public static class Scenes
 
         var resultNG = ui("ResultNG", canvas);
         text("CurrentStageText", resultNG, "");
+        text("RestSatoText", resultNG, "");
         resultButtons(resultNG, iGM);
 
         var resultUnlimited = ui("ResultUnlimited", canvas);
