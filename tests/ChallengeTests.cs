@@ -18,12 +18,6 @@ public class ChallengeTests
         return GameObject.FindGameObjectsWithTag("Sato").OrderBy(s => (s.transform.position - player).sqrMagnitude).First();
     }
 
-    static string clearStage1()
-    {
-        TestGame.Run("tap TutorialStartButton", "tap Level1Button", "stage 1", "wait 0.5");
-        return Steering.AlongStage(0, 5f);
-    }
-
     [Fact]
     public void WithoutSatoLasts77SecondsThenShowsPointsAndFallenSatos()
     {
@@ -59,7 +53,7 @@ public class ChallengeTests
     {
         TestGame.Start();
         Assert.Contains("Play Games: signed in", TestGame.Output.ToString());
-        clearStage1();
+        TestGame.PlayStage(0, 0);
         string printed = TestGame.Output.ToString();
         Assert.Contains("score " + GameState.FalledSatoCount + " reported to LEADERBOARD_ID_TOTAL_SATO", printed);
         Assert.Contains("score 1 reported to LEADERBOARD_ID_TUTORIAL", printed);
@@ -79,7 +73,7 @@ public class ChallengeTests
     {
         TestGame.Start();
         Assert.Contains("Ads: banner YOUR_BANNER_AD_UNIT_ID (SmartBanner, Bottom) loaded", TestGame.Output.ToString());
-        clearStage1();
+        TestGame.PlayStage(0, 0);
         for (int i = 0; i < 3; i++)
         {
             TestGame.Run("tap RetryButton", "wait 0.5");
@@ -99,7 +93,7 @@ public class ChallengeTests
     public void ShareSendsClearedStagesOrAScreenshot()
     {
         TestGame.Start();
-        clearStage1();
+        TestGame.PlayStage(0, 0);
         TestGame.Run("tap ShareButton");
         Assert.Contains("Share: subject \"Town Sweep\", text \"Stages cleared: 1!\"", TestGame.Output.ToString());
 

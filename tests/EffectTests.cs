@@ -8,13 +8,6 @@ using Xunit;
 
 public class EffectTests
 {
-    static void playStage1()
-    {
-        TestGame.Start();
-        TestGame.Run("tap TutorialStartButton", "tap Level1Button", "stage 1", "wait 0.5");
-        Steering.AlongStage(0, 5f);
-    }
-
     [Fact]
     public void PointTextsRiseFadeAndGo()
     {
@@ -42,7 +35,8 @@ public class EffectTests
     [Fact]
     public void ClearTextGlyphsTurnFastThenSlowlyNearUpright()
     {
-        playStage1();
+        TestGame.Start();
+        TestGame.PlayStage(0, 0);
         var clearText = GameObject.Find("ClearText").GetComponent<Text>();
         var angles = new List<float>();
         for (int i = 0; i < 150; i++)
@@ -88,7 +82,8 @@ public class EffectTests
     [Fact]
     public void FallEffectsTurnARandomAmountOnEachEnable()
     {
-        playStage1();
+        TestGame.Start();
+        TestGame.PlayStage(0, 0);
         var effects = GameObject.FindGameObjectsWithTag("Untagged").Where(go => go.name == "FallEffect(Clone)").ToArray();
         Assert.True(effects.Length >= 2);
         Assert.All(effects, e => Assert.Equal(0f, e.transform.localEulerAngles.x + e.transform.localEulerAngles.z, 3));

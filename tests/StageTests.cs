@@ -3,12 +3,6 @@ using Xunit;
 
 public class StageTests
 {
-    static string playStage(int iLevel, int iStage)
-    {
-        TestGame.Run("tap TutorialStartButton", "tap Level" + (iLevel + 1) + "Button", "stage " + (iStage + 1), "wait 0.5");
-        return Steering.AlongStage(iStage, 8f);
-    }
-
     [Fact]
     public void SteeringDropsSatosUntilTheGoalIsReached()
     {
@@ -52,7 +46,7 @@ public class StageTests
     {
         TestGame.Start();
         UserData.SetSelectableStage(0, 7);
-        Assert.StartsWith("screen: ResultOK", playStage(0, 7));
+        Assert.StartsWith("screen: ResultOK", TestGame.PlayStage(0, 7));
         Assert.Equal(8, UserData.SelectableStage(0));
         Assert.Equal(1, UserData.SelectableLevel);
 
@@ -65,7 +59,7 @@ public class StageTests
     {
         TestGame.Start();
         UserData.SetSelectableStage(0, 5);
-        Assert.StartsWith("screen: ResultOK", playStage(0, 0));
+        Assert.StartsWith("screen: ResultOK", TestGame.PlayStage(0, 0));
         Assert.Equal(5, UserData.SelectableStage(0));
     }
 
@@ -74,7 +68,7 @@ public class StageTests
     {
         TestGame.Start();
         UserData.SetSelectableStage(0, 7);
-        playStage(0, 7);
+        TestGame.PlayStage(0, 7);
         Assert.Contains("CurrentStageText: 2-1", TestGame.Run("tap NextButton"));
         Assert.Equal(1, GameState.Level);
 
@@ -92,7 +86,7 @@ public class StageTests
         UserData.SelectableLevel = 4;
         UserData.SetSelectableStage(4, 7);
         TestGame.Run("tap BackButton", "wait 1", "tap BackButton", "tap BackButton");
-        string completed = playStage(4, 7);
+        string completed = TestGame.PlayStage(4, 7);
         Assert.Contains("ClearText: Tutorial completed!", completed);
         Assert.Contains("NextButtonText: To title", completed);
         Assert.StartsWith("screen: Title", TestGame.Run("tap NextButton"));

@@ -48,9 +48,13 @@ public static class TestGame
         return printed;
     }
 
-    public static string Screen()
+    /// <summary>
+    /// From the title, plays a tutorial stage by steering along its Satos.
+    /// </summary>
+    public static string PlayStage(int iLevel, int iStage)
     {
-        return Host.Describe(false).Split('\n')[0];
+        Run("tap TutorialStartButton", "tap Level" + (iLevel + 1) + "Button", "stage " + (iStage + 1), "wait 0.5");
+        return Steering.AlongStage(iStage, 8f);
     }
 }
 
