@@ -305,11 +305,15 @@ public static class Scenes
         text(iName, iParent, iJapanese).gameObject.AddComponent<TextLocalizer>().englishText = iEnglish;
     }
 
+    /// <summary>
+    /// Parented before its components are added, so that under the inactive prefab holder none
+    /// wakes; a RectTransform in the list becomes its transform.
+    /// </summary>
     static GameObject make(string iName, Transform iParent, params Type[] iComponents)
     {
-        var go = new GameObject(iName);
+        var go = new GameObject(iName, iComponents.Where(t => t == typeof(RectTransform)).ToArray());
         go.transform.SetParent(iParent, false);
-        foreach (Type type in iComponents)
+        foreach (Type type in iComponents.Where(t => t != typeof(RectTransform)))
         {
             go.AddComponent(type);
         }
@@ -318,13 +322,7 @@ public static class Scenes
 
     static Transform ui(string iName, Transform iParent, params Type[] iComponents)
     {
-        var go = new GameObject(iName, typeof(RectTransform));
-        go.transform.SetParent(iParent, false);
-        foreach (Type type in iComponents)
-        {
-            go.AddComponent(type);
-        }
-        return go.transform;
+        return make(iName, iParent, iComponents.Prepend(typeof(RectTransform)).ToArray()).transform;
     }
 
     static Text text(string iName, Transform iParent, string iText)
