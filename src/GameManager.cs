@@ -20,6 +20,7 @@ public class GameManager : MonoBehaviour {
     BannerView mBannerView;
     InterstitialAd mInterstitial;
     bool mIsShowInterstitialAd = false;
+    Coroutine mGameLoop;
 
 	private void Awake()
 	{
@@ -150,12 +151,19 @@ public class GameManager : MonoBehaviour {
         }
 
         // ゲーム開始
-        StartCoroutine(GameLoop(iLevel, stage));
+        // The loop of a game cancelled less than 0.5 s ago is stopped, so its result can't show.
+        if (mGameLoop != null) {
+            StopCoroutine(mGameLoop);
+        }
+        mGameLoop = StartCoroutine(GameLoop(iLevel, stage));
     }
 
     void setupInterstitialAd() {
         // InterstitialAdを作成します。
         string adMobUnitID = "YOUR_INTERSTITIAL_AD_UNIT_ID"; // インタースティシャル
+        if (mInterstitial != null) {
+            mInterstitial.Destroy();
+        }
         mInterstitial = new InterstitialAd(adMobUnitID);
         // インタースティシャル広告を読み込みます。
         AdRequest request = new AdRequest.Builder().Build();

@@ -11,8 +11,7 @@ public class Player : MonoBehaviour
 {
     public float PlayerSpeed = 1.0f;
     /// <summary>
-    /// Nine rows, index 0 to 8; mLevel indexes this list directly, so advancing past the last row
-    /// throws an exception.
+    /// Nine rows, index 0 to 8; mLevel indexes this list directly and stops at the last row.
     /// </summary>
     private List<PlayerLevelDefines> mPlayerLevelDefines = new List<PlayerLevelDefines>()
     {
@@ -149,7 +148,7 @@ public class Player : MonoBehaviour
         
         // At most one level is gained per call; extra XP carries over, for example 4 + 8 at level
         // 0 gives level 1 with 7 XP.
-        if (mCurrentXp >= NextXp)
+        if (mCurrentXp >= NextXp && mLevel < mPlayerLevelDefines.Count - 1)
         {
             mCurrentXp -= NextXp;
             mLevel++;

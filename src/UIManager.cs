@@ -44,6 +44,7 @@ public class UIManager : MonoBehaviour
     private Text mGoalPointText;
     private Text mCurrentPointText;
     private GameObject mStageInfo;
+    private GameObject mReviewButton;
 
     // Use this for initialization
     void Start()
@@ -412,12 +413,13 @@ public class UIManager : MonoBehaviour
         Text currentStageText = GameObject.Find("CurrentStageText").GetComponent<Text>();
         currentStageText.text = stageText;
 
-        // Hides the review button after tutorial levels 0 and 1.
-        if(GameState.Level <= 1 && GameState.Mode == GameMode.Tutorial) {
-            var reviewButton = GameObject.Find("ReviewButton");
-            if(reviewButton != null) {
-                reviewButton.SetActive(false);
-            }
+        // Hides the review button after tutorial levels 0 and 1 and shows it after later ones; it
+        // is kept, as GameObject.Find misses it once hidden.
+        if(mReviewButton == null) {
+            mReviewButton = GameObject.Find("ReviewButton");
+        }
+        if(mReviewButton != null) {
+            mReviewButton.SetActive(!(GameState.Level <= 1 && GameState.Mode == GameMode.Tutorial));
         }
 	}
 

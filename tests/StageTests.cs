@@ -74,6 +74,9 @@ public class StageTests
 
         Assert.StartsWith("screen: SelectStage", TestGame.Run("tap BackButton"));
         Assert.StartsWith("screen: SelectStage", TestGame.Run("wait 2"));
+        TestGame.Run("stage 1", "tap BackButton", "stage 1");
+        Assert.StartsWith("screen: Game", TestGame.Run("wait 1"));
+        TestGame.Run("tap BackButton", "wait 1");
         Assert.Equal(0, UserData.SelectableStage(1));
         Assert.StartsWith("screen: SelectLevel", TestGame.Run("tap BackButton"));
         Assert.StartsWith("screen: Title", TestGame.Run("tap BackButton"));

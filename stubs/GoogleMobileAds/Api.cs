@@ -96,6 +96,12 @@ namespace GoogleMobileAds.Api
             mIsLoaded = false;
             Debug.Log("Ads: interstitial " + mUnitId + " shown");
         }
+
+        public void Destroy()
+        {
+            mIsLoaded = false;
+            Debug.Log("Ads: interstitial " + mUnitId + " destroyed");
+        }
     }
 
     public class AdFailedToLoadEventArgs : EventArgs

@@ -180,6 +180,11 @@ namespace UnityEngine
             return StartCoroutine((IEnumerator)Engine.Send(this, iMethodName));
         }
 
+        public void StopCoroutine(Coroutine iCoroutine)
+        {
+            iCoroutine.mDone = true;
+        }
+
         public void InvokeRepeating(string iMethodName, float iDelay, float iRate)
         {
             Engine.sInvokes.Add(new Engine.Invoke { Owner = this, Method = iMethodName, Next = Time.time + iDelay, Rate = iRate });
