@@ -336,9 +336,7 @@ public class GameManager : MonoBehaviour {
         // Points are drained each call, so each is added to XP once.
         int[] points = GameState.Instance.GetAllPoints();
         GameState.Instance.ClearPoints();
-        int sum = 0;
         foreach (int x in points) {
-            sum += x;
             mPlayer.AddXp(x);
         }
     }
@@ -422,7 +420,7 @@ public class GameManager : MonoBehaviour {
 	public void OnClick_Share(){
         if (GameMode.Tutorial == GameState.Mode) {
             // チュートリアルモード
-            string subject = LeanLocalization.GetTranslationText("Title"); ;
+            string subject = LeanLocalization.GetTranslationText("Title");
             int totalStage = 0;
             // Same count as getClearStages: level 2 with 3 stages unlocked gives 2*8+3 = 19; from
             // level 5 it is level*8, e.g. 40.

@@ -244,8 +244,6 @@ public class LevelManager
                     var stageQuaternion = Quaternion.Euler(0, iStage, 0);
                     var stage = UnityEngine.Object.Instantiate(stageResource, Vector3.zero, stageQuaternion) as GameObject;
                     stage.transform.parent = mSatoRootGO.transform;
-                    mLimitTime = 999;
-                    mClearTargetXp = 9999;
                     mLimitTime = 9999;
                     mClearTargetXp = 9999;
                     break;

@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.AI;
 
@@ -97,9 +96,6 @@ public class Obstacle : MonoBehaviour
                 GotoNextPoint();
             }
         }
-        else
-        {
-        }
     }
 
     public void Finish()
@@ -163,7 +159,6 @@ public class Obstacle : MonoBehaviour
     private void InitNextPoint()
     {
         // The patrol starts from the point nearest to the current position.
-        Transform firstTransform = points.OrderBy(point => (point.position - transform.position).sqrMagnitude).First();
         int destIndex = 0;
         float minDist = float.MaxValue;
         for (int i = 0; i < points.Length; ++i)

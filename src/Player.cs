@@ -212,7 +212,6 @@ public class Player : MonoBehaviour
         while (playerCamera.transform.localPosition.y < cameraDistance)
         {
             count++;
-            var oldPosition = playerCamera.transform.localPosition;
             // The interpolation parameter grows by about 2·deltaTime each frame, so it reaches the
             // end in roughly half a second.
             playerCamera.transform.localPosition = Vector3.Slerp(startPosition, endPosition, count * 2.0f * Time.deltaTime);

@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.AI;
 
@@ -95,7 +94,7 @@ public class Sato : MonoBehaviour
                 var dist = (iPlayerPos - satoPos).sqrMagnitude;
                 // ChaseDistance is compared against the squared distance: the default 100 means a
                 // radius of 10 units.
-                mIsChasingPlayer = dist < ChaseDistance ? true : false;
+                mIsChasingPlayer = dist < ChaseDistance;
             }
             //追尾
             if ( mIsChasingPlayer )
@@ -107,9 +106,6 @@ public class Sato : MonoBehaviour
             {
                 GotoNextPoint();
             }
-        }
-        else
-        {
         }
     }
     
@@ -179,8 +175,7 @@ public class Sato : MonoBehaviour
         }
         else
         {
-            Transform firstTransform = mPoints.OrderBy(point => (point.position - transform.position).sqrMagnitude).First();
-            int tempDestIndex = 0; ;
+            int tempDestIndex = 0;
             float minDist = float.MaxValue;
             for (int i = 0; i < mPoints.Length; ++i)
             {

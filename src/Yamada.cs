@@ -123,9 +123,8 @@ public class Yamada : MonoBehaviour
 
 	IEnumerator DelayMethod()
 	{
-		float count = delayFrameCount;
 		// Re-entering during the wait aborts it, so physics stays on while contact continues.
-		for (int i = 0; i < count; i++)
+		for (int i = 0; i < delayFrameCount; i++)
 		{
 			if (isInTrigger)
 			{
