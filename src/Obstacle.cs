@@ -66,7 +66,7 @@ public class Obstacle : MonoBehaviour
             {
                 Vector3 effectPos = transform.position;
                 effectPos.y = 0;
-                var effect = Instantiate(EffectGO, effectPos, Quaternion.identity) as GameObject;
+                var effect = Instantiate(EffectGO, effectPos, Quaternion.identity);
                 effect.transform.localScale = new Vector3(3f, 3f, 3f);
             }
 

@@ -112,7 +112,7 @@ public class Player : MonoBehaviour
     {
         Vector3 effectPos = transform.position;
         effectPos.y = 0;
-        var effect = Instantiate(EffectGO, effectPos, Quaternion.identity) as GameObject;
+        var effect = Instantiate(EffectGO, effectPos, Quaternion.identity);
         var scale = mPlayerLevelDefines[mLevel].Scale;
         effect.transform.localScale = new Vector3(scale, scale, scale);
     }

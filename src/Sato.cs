@@ -69,7 +69,7 @@ public class Sato : MonoBehaviour
             {
                 Vector3 effectPos = transform.position;
                 effectPos.y = 0;
-                var effect = Instantiate(EffectGO, effectPos, Quaternion.identity) as GameObject;
+                var effect = Instantiate(EffectGO, effectPos, Quaternion.identity);
                 effect.transform.localScale = transform.localScale;
             }
 
