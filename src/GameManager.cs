@@ -405,7 +405,7 @@ public class GameManager : MonoBehaviour {
 		if (GameState.Stage == 7) {
 			GameState.Level++;
 		}
-		GameState.Stage = (GameState.Stage + 1) % 8;
+		GameState.Stage = (GameState.Stage + 1) % GameDefines.MaxStage;
         selectStage(GameState.Stage);
 	}
 	
@@ -424,11 +424,11 @@ public class GameManager : MonoBehaviour {
             int totalStage = 0;
             // Same count as getClearStages: level 2 with 3 stages unlocked gives 2*8+3 = 19; from
             // level 5 it is level*8, e.g. 40.
-            if (UserData.SelectableLevel >= 5) {
-                totalStage = UserData.SelectableLevel * 8;
+            if (UserData.SelectableLevel >= GameDefines.MaxLevel) {
+                totalStage = UserData.SelectableLevel * GameDefines.MaxStage;
             }
             else {
-                totalStage = UserData.SelectableLevel * 8 + UserData.SelectableStage(UserData.SelectableLevel);
+                totalStage = UserData.SelectableLevel * GameDefines.MaxStage + UserData.SelectableStage(UserData.SelectableLevel);
             }
             string text = string.Format(LeanLocalization.GetTranslationText("SNSMessage"), totalStage);
 
@@ -545,11 +545,11 @@ public class GameManager : MonoBehaviour {
     /// </summary>
     int getClearStages() {
         int totalStage = 0;
-        if (UserData.SelectableLevel >= 5) {
-            totalStage = UserData.SelectableLevel * 8;
+        if (UserData.SelectableLevel >= GameDefines.MaxLevel) {
+            totalStage = UserData.SelectableLevel * GameDefines.MaxStage;
         }
         else {
-            totalStage = UserData.SelectableLevel * 8 + UserData.SelectableStage(UserData.SelectableLevel);
+            totalStage = UserData.SelectableLevel * GameDefines.MaxStage + UserData.SelectableStage(UserData.SelectableLevel);
         }
         return totalStage;
     }

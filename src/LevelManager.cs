@@ -68,9 +68,9 @@ public class LevelManager
     {
         // Levels 0 to 4 are accepted; anything higher is logged and leaves the current stage in
         // place.
-        if( 5 <= iLevel )
+        if( GameDefines.MaxLevel <= iLevel )
         {
-            Debug.LogError("i_level >= BowlingDefines.NUM_LEVEL");
+            Debug.LogError("iLevel >= GameDefines.MaxLevel");
             return;
         }
         // Order matters: the old stage is cleared, the town and nav meshes are built, then

@@ -221,13 +221,13 @@ public class UIManager : MonoBehaviour
         // Levels are counted as 8 stages each, out of 40. For example, level 2 with stage 3
         // unlocked gives 2*8+3 = 19. From level 5 up the count is 5*8 = 40, and SelectableStage
         // would throw for level 5.
-        if (UserData.SelectableLevel >= 5)
+        if (UserData.SelectableLevel >= GameDefines.MaxLevel)
         {
-            progress = UserData.SelectableLevel * 8;
+            progress = UserData.SelectableLevel * GameDefines.MaxStage;
         }
         else
         {
-            progress = UserData.SelectableLevel * 8 + UserData.SelectableStage(UserData.SelectableLevel);
+            progress = UserData.SelectableLevel * GameDefines.MaxStage + UserData.SelectableStage(UserData.SelectableLevel);
         }
         string progressText = string.Format(Lean.Localization.LeanLocalization.GetTranslationText("Progress"), progress, 40);
         GameObject.Find("ProgressText").GetComponent<Text>().text = progressText ;
@@ -235,7 +235,7 @@ public class UIManager : MonoBehaviour
         GameObject title = GameObject.Find("Title");
         // Reaching level 5 unlocks the two challenge buttons and relabels the start button as
         // tutorial.
-        bool isTutorialClear = UserData.SelectableLevel >= 5;
+        bool isTutorialClear = UserData.SelectableLevel >= GameDefines.MaxLevel;
         for (int i = 0; i < title.transform.childCount; i++)
         {
             GameObject child = title.transform.GetChild(i).gameObject;
@@ -290,7 +290,7 @@ public class UIManager : MonoBehaviour
             // Four columns per row. Margins take 8 times marginRatio of the width. The result is
             // divided by the canvas scale to get canvas units.
             float buttonSize = (width - width * marginRatio * 8.0f) * 0.25f / mCanvasGO.transform.localScale.x;
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < GameDefines.MaxStage; i++)
             {
                 GameObject instance = GameObject.Instantiate(StageButtonPrefab);
                 instance.transform.SetParent(stageButtons.transform, false);
@@ -318,7 +318,7 @@ public class UIManager : MonoBehaviour
             }
         }
 
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < GameDefines.MaxStage; i++)
         {
             bool isSelectable = false;
 
